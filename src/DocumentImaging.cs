@@ -149,6 +149,7 @@ namespace r2Atalasoft
         public void OpenImage(System.IO.MemoryStream image, ScanDocType aScanDocType)
         {
             ClearImages();
+            workspaceViewer.Images.Add(new AtalaImage(image));
 
             CurrentDocument = aScanDocType;
         }
