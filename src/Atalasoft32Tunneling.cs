@@ -89,10 +89,14 @@ namespace r2Atalasoft
                         catch { }
                     }
 
-                    // Blocks with no timeout until the helper signals the named event. If the
-                    // helper never signals, this call and the lock stay held.
-                    EventWaitHandle handle = new EventWaitHandle(false, EventResetMode.AutoReset, "Atalasoft32FinishLoading");
-                    handle.WaitOne();
+                    // Waits until the helper signals the named event, and gives up if the helper
+                    // exits before it does.
+                    using (EventWaitHandle handle = new EventWaitHandle(false, EventResetMode.AutoReset, "Atalasoft32FinishLoading"))
+                    {
+                        while (!handle.WaitOne(1000))
+                            if (connectorProcess.HasExited)
+                                return false;
+                    }
 
                     //Bind our callbacks
                     var binding = new NetNamedPipeBinding();
