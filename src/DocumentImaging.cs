@@ -49,7 +49,7 @@ namespace r2Atalasoft
 
         /// <summary>
         /// Replaces every page with the given bitmaps. The crop from the document type is applied
-        /// only when the flag is set.
+        /// only when the flag is set and a document type is given.
         /// </summary>
         public void xOpen(List<Bitmap_With_ScanDocKey> xBitmap, ScanDocType aScanDocType, bool _ApplyScanDocTypeConfig)
         {
@@ -62,7 +62,7 @@ namespace r2Atalasoft
             {
                 AtalaImage atImg = null;
 
-                if (_ApplyScanDocTypeConfig)
+                if (_ApplyScanDocTypeConfig && aScanDocType != null)
                     atImg = AtalaImage.FromBitmap(ApplyScanDocTypeConfig(bmp.Scan, aScanDocType), false);
                 else
                     atImg = AtalaImage.FromBitmap(bmp.Scan, false);
@@ -157,8 +157,9 @@ namespace r2Atalasoft
         public void MoveToFirstImage()
         {
             CleanMem();
-            // Index 0 throws when there are no pages.
-            workspaceViewer.Images.Current = workspaceViewer.Images[0];
+            // With no pages there is nothing to move to.
+            if (workspaceViewer.Images.Count > 0)
+                workspaceViewer.Images.Current = workspaceViewer.Images[0];
         }
 
         public void MoveToPreviousImage()
@@ -176,10 +177,10 @@ namespace r2Atalasoft
         public int MoveToLastImage()
         {
             CleanMem();
-            // The last index is Count - 1, so with no pages this becomes -1 and the indexer
-            // throws.
+            // The last index is Count - 1, so with no pages this is -1 and nothing is moved.
             int Count = workspaceViewer.Images.Count - 1;
-            workspaceViewer.Images.Current = workspaceViewer.Images[Count];
+            if (Count >= 0)
+                workspaceViewer.Images.Current = workspaceViewer.Images[Count];
             return Count;
         }
 
@@ -265,8 +266,8 @@ namespace r2Atalasoft
             {
                 workspaceViewer.Images[i] = wsTemp.Images[i];
             }
-            // Throws when there are no pages.
-            workspaceViewer.Images.Current = workspaceViewer.Images[0];
+            if (workspaceViewer.Images.Count > 0)
+                workspaceViewer.Images.Current = workspaceViewer.Images[0];
         }
 
         private RegionOfInterest GetRegionOfInterest()
@@ -337,12 +338,13 @@ namespace r2Atalasoft
                 if (ScanPrinted != null)
                 {
                     // The event is raised only after Print returns without an exception. Print
-                    // errors are swallowed, so the event not firing is the only sign of a failure.
+                    // errors go on to the caller.
                     ScanPrinted(this, null, pDoc.PrinterSettings.PrinterName);
                 }
             }
-            catch
+            finally
             {
+                pDoc.Dispose();
             }
         }
 
@@ -368,7 +370,8 @@ namespace r2Atalasoft
                 workspaceViewer.Images.Current = workspaceViewer.Images[ss];
                 workspaceViewer.ApplyCommand(new ResampleCommand(bounds, ResampleMethod.AlphaSupersample));
             }
-            workspaceViewer.Images.Current = workspaceViewer.Images[0];
+            if (workspaceViewer.Images.Count > 0)
+                workspaceViewer.Images.Current = workspaceViewer.Images[0];
         }
 
         public void ResetMouseTool()

@@ -62,6 +62,13 @@ public class ViewerTests
     }
 
     [Fact]
+    public void OpeningWithTheFlagButNoDocumentTypeKeepsThePagesWhole()
+    {
+        imaging.xOpen(new List<Bitmap_With_ScanDocKey> { new Bitmap_With_ScanDocKey { Scan = Page(200, 100, Rectangle.Empty) } }, null, true);
+        Assert.Equal(new[] { new Size(200, 100) }, Sizes());
+    }
+
+    [Fact]
     public void OpeningWithTheDocumentTypeCropsEveryPageToItsArea()
     {
         imaging.SetCurrentDevice(new ScanDevice { CanSetScanRegion = false });
