@@ -197,8 +197,7 @@ namespace r2Atalasoft
             // Copies is a short, so a count above 32767 wraps when cast.
             imagePrintDocument1.PrinterSettings.Copies = (short)NumCopies;
 
-            // Print failures are swallowed, and ScanPrinted is then not raised, so callers get no
-            // sign that nothing was printed.
+            // Print failures go on to the caller, and ScanPrinted is then not raised.
             try
             {
                 imagePrintDocument1.Print();
@@ -212,7 +211,7 @@ namespace r2Atalasoft
                 }
 
             }
-            catch { }
+            finally { imagePrintDocument1.Dispose(); }
         }
 
 
