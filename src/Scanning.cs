@@ -168,7 +168,8 @@ namespace r2Atalasoft
             // white here.
             TiffFile tiff = new TiffFile();
             //convert to an Atalasoft image object using CCITT4 TIFF compression
-            tiff.Images.Add(new TiffDirectory(new AtalaImage(img), TiffCompression.CCITT4));
+            AtalaImage image = new AtalaImage(img);
+            tiff.Images.Add(new TiffDirectory(image, TiffCompression.CCITT4));
 
             tiff.Images[0].ExifTags = exif;
 
@@ -177,6 +178,7 @@ namespace r2Atalasoft
             // The stream is returned positioned at its end; callers have to rewind it before
             // reading.
             tiff.Save(members);
+            image.Dispose();
             return members;
         }
 
