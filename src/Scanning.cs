@@ -14,14 +14,14 @@ using Atalasoft.Imaging.Metadata;
 
 namespace r2Atalasoft
 {
-    // Single instance with re-entrancy because NotifyFinished is a callback to this class!
+    // Single instance with re-entrancy because AcquireFinished is a callback to this class!
+    /// <summary>
+    /// Scanning front end for the records system; every device call is forwarded to the
+    /// Atalasoft32Tunneling helper created with this instance as the callback target.
+    /// </summary>
     [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Reentrant)]
     public class Scanning : IScanningSystem, IServiceCallback
     {
-        /// <summary>
-        /// Scanning front end for the records system; every device call is forwarded to the
-        /// Atalasoft32Tunneling helper created with this instance as the callback target.
-        /// </summary>
         private float mDefaultResolution;
         /// <summary>
         /// Last resolution returned by the helper, so GetCurrentDeviceDPI makes no device call; it
@@ -173,13 +173,13 @@ namespace r2Atalasoft
 
             tiff.Images[0].ExifTags = exif;
 
-            //Ouput to a stream where r2 can process it however they want.
-            MemoryStream members = new MemoryStream();
+            //Output to a stream where r2 can process it however they want.
+            MemoryStream tiffStream = new MemoryStream();
             // The stream is returned positioned at its end; callers have to rewind it before
             // reading.
-            tiff.Save(members);
+            tiff.Save(tiffStream);
             image.Dispose();
-            return members;
+            return tiffStream;
         }
 
         public override float GetDefaultResolution(string aDeviceName)
