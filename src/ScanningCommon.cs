@@ -38,9 +38,9 @@ namespace r2Atalasoft
             // With applyDPI the result is converted back to pixels; otherwise it stays in the
             // bed's units.
             if (applyDPI)
-                return new System.Drawing.RectangleF((float)cropX * currentDPI, cropY * currentDPI, cropW * currentDPI, cropH * currentDPI);
+                return new System.Drawing.RectangleF(cropX * currentDPI, cropY * currentDPI, cropW * currentDPI, cropH * currentDPI);
             else
-              return new System.Drawing.RectangleF((float)cropX, cropY, cropW, cropH);
+              return new System.Drawing.RectangleF(cropX, cropY, cropW, cropH);
                 
 
 		}
