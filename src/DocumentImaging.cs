@@ -16,11 +16,11 @@ namespace r2Atalasoft
     using Velneto.RISr2.r2Common.Scanning;
     using Velneto.RISr2.r2Common.Peripherals.Printing;
 
+    /// <summary>
+    /// Shows scanned pages in an Atalasoft workspace viewer and applies image commands to them.
+    /// </summary>
     public partial class DocumentImaging : Form, IScanDocViewingSystem, IPrintingSystem
     {
-        /// <summary>
-        /// Shows scanned pages in an Atalasoft workspace viewer and applies image commands to them.
-        /// </summary>
         private bool IsMouseInside = false;
 
         public DocumentImaging()
@@ -178,10 +178,10 @@ namespace r2Atalasoft
         {
             CleanMem();
             // The last index is Count - 1, so with no pages this is -1 and nothing is moved.
-            int Count = workspaceViewer.Images.Count - 1;
-            if (Count >= 0)
-                workspaceViewer.Images.Current = workspaceViewer.Images[Count];
-            return Count;
+            int lastIndex = workspaceViewer.Images.Count - 1;
+            if (lastIndex >= 0)
+                workspaceViewer.Images.Current = workspaceViewer.Images[lastIndex];
+            return lastIndex;
         }
 
         public void AutoDeskew()
@@ -365,9 +365,9 @@ namespace r2Atalasoft
         {
             
             // Each page is made current in turn because ApplyCommand acts on the current image.
-            for (int ss = 0; ss < workspaceViewer.Images.Count; ss++)
+            for (int i = 0; i < workspaceViewer.Images.Count; i++)
             {
-                workspaceViewer.Images.Current = workspaceViewer.Images[ss];
+                workspaceViewer.Images.Current = workspaceViewer.Images[i];
                 workspaceViewer.ApplyCommand(new ResampleCommand(bounds, ResampleMethod.AlphaSupersample));
             }
             if (workspaceViewer.Images.Count > 0)
@@ -401,11 +401,9 @@ namespace r2Atalasoft
 
             AtalaImage[] images = new AtalaImage[workspaceViewer.Images.Count];
             workspaceViewer.Images.CopyTo(images, 0);
-            int ss = 0;
             foreach (AtalaImage atImg in images)
             {
                 Bitmap newBmp = atImg.ToBitmap();
-                ss++;
                 lBitmap.Add(newBmp);
             }
             return lBitmap;
@@ -424,7 +422,7 @@ namespace r2Atalasoft
             GC.Collect();
         }
 
-        #region Printing refactor
+        #region Printing
         public event ScanPrintedHandler ScanPrinted;
         public event EventHandler DropPageRequested;
         public void Print(string Printer, int NumCopies)
@@ -462,11 +460,11 @@ namespace r2Atalasoft
 
             if (horizontalScrollbarVisible)
             {
-                return verticalScrollbarVisible == true ? ScrollBars.Both : ScrollBars.Horizontal;
+                return verticalScrollbarVisible ? ScrollBars.Both : ScrollBars.Horizontal;
             }
             else
             {
-                return verticalScrollbarVisible == true ? ScrollBars.Vertical : ScrollBars.None;
+                return verticalScrollbarVisible ? ScrollBars.Vertical : ScrollBars.None;
             }
         }
 
@@ -480,16 +478,14 @@ namespace r2Atalasoft
             {
                 if (e.Delta > 0)
                 {
-                    int imax = 8;
-                    for (int i = 0; i < imax; i++)
+                    for (int i = 0; i < 8; i++)
                     {
                         SendMessage(workspaceViewer.Handle, WM_VSCROLL, (IntPtr)SB_LINEUP, IntPtr.Zero);
                     }
                 }
                 else
                 {
-                    int imax = 8;
-                    for (int i = 0; i < imax; i++)
+                    for (int i = 0; i < 8; i++)
                     {
                         SendMessage(workspaceViewer.Handle, WM_VSCROLL, (IntPtr)SB_LINEDOWN, IntPtr.Zero);
                     }
