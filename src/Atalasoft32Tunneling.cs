@@ -64,11 +64,11 @@ namespace r2Atalasoft
                         catch { }
                     }
 
-                    connectorProcess = new System.Diagnostics.Process();
+                    connectorProcess = new Process();
                     connectorProcess.StartInfo.FileName = pathOfR2Atalasoft + "\\r2Atalasoft32.exe";
                     // The helper is given this process's id and the TWAIN setting, both as text
                     // separated by a space.
-                    connectorProcess.StartInfo.Arguments = string.Format("{0} {1}", Process.GetCurrentProcess().Id.ToString(), GUIConfiguration.getInstance().UseTwain1ForScanning);
+                    connectorProcess.StartInfo.Arguments = string.Format("{0} {1}", Process.GetCurrentProcess().Id, GUIConfiguration.getInstance().UseTwain1ForScanning);
                     connectorProcess.Start();
 
                     // If the helper has already exited right after starting, no pipe can be built,
@@ -105,7 +105,7 @@ namespace r2Atalasoft
                     binding.MaxReceivedMessageSize = Int32.MaxValue;
                     // The duplex factory passes callbacks from the helper to the given
                     // IServiceCallback.
-                    pipeFactory = new DuplexChannelFactory<Velneto.RISr2.Lib.Scanning.IAtalasoftContract>(scanning, binding, new EndpointAddress("net.pipe://localhost/AtalasoftContract_" + connectorPID + "/AtalasoftPipe"));
+                    pipeFactory = new DuplexChannelFactory<IAtalasoftContract>(scanning, binding, new EndpointAddress("net.pipe://localhost/AtalasoftContract_" + connectorPID + "/AtalasoftPipe"));
                     try
                     {
                         contract = pipeFactory.CreateChannel();
